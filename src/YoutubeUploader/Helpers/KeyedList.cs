@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+
+namespace YoutubeUploader.Helpers
+{
+    /// <summary>
+    /// A model for implementing grouped lists in LongListSelectors.
+    /// </summary>
+    /// <typeparam name="TItem">The type of items in the list.</typeparam>
+    public class KeyedList<TKey, TItem> : List<TItem>
+    {
+        /// <summary>
+        /// Group header shown by the LongListSelector; only this class or subclasses can change it.
+        /// </summary>
+        public TKey Key { get; protected set; }
+
+        /// <summary>
+        /// Items are copied into the list when it is built.
+        /// </summary>
+        public KeyedList(TKey key, IEnumerable<TItem> items) : base(items)
+        {
+            Key = key;
+        }
+    }
+}
