@@ -17,11 +17,11 @@ namespace NTube
       TextBlock textblockComment = new TextBlock();
       Grid.SetRow(textblockComment, 0);
       if(comment.isSpam) {
-        textblockComment.Style = (Style)App.Current.Resources["PhoneTextSubtleStyle"];
+        textblockComment.Style = (Style)Application.Current.Resources["PhoneTextSubtleStyle"];
         // Flagged comments show this fixed text in place of their content.
         textblockComment.Text = "This has been flagged as spam";
       } else {
-        textblockComment.Style = (Style)App.Current.Resources["PhoneTextNormalStyle"];
+        textblockComment.Style = (Style)Application.Current.Resources["PhoneTextNormalStyle"];
         textblockComment.Text = comment.content;
       }
       textblockComment.TextWrapping = TextWrapping.Wrap;
@@ -38,7 +38,7 @@ namespace NTube
       if(comment.authors.Count() > 0) {
         textblockAuthor.Text = comment.authors[0].name.ToString();
       }
-      textblockAuthor.Style = (Style)App.Current.Resources["PhoneTextAccentStyle"];
+      textblockAuthor.Style = (Style)Application.Current.Resources["PhoneTextAccentStyle"];
       textblockAuthor.TextWrapping = TextWrapping.NoWrap;
 
       TextBlock textblockTimer = new TextBlock();
@@ -48,7 +48,7 @@ namespace NTube
       // The current time is passed as text; HowLongAgo compares it with the comment's updated
       // value.
       textblockTimer.Text = Utilities.HowLongAgo(dateTime.ToString(), comment.updated);
-      textblockTimer.Style = (Style)App.Current.Resources["PhoneTextSubtleStyle"];
+      textblockTimer.Style = (Style)Application.Current.Resources["PhoneTextSubtleStyle"];
       textblockTimer.TextWrapping = TextWrapping.NoWrap;
 
       commentData.Children.Add(textblockComment);

@@ -128,7 +128,7 @@ namespace NTube
             Request.AllowReadStreamBuffering = true;
             // The network type is read at request start. A later change of network does not alter
             // the block size for this upload.
-            if (Utils.GetCurrentNetworkTypeInMappedType() == Utils.NetworkTypeMapped.Wifi)
+            if (Utils.GetCurrentNetworkTypeInMappedType() == Utils.NetworkTypeMapped.WLAN)
             {
                 variableSendingBlock = FILE_READING_BLOCK_BIG;
             }
@@ -307,9 +307,10 @@ namespace NTube
                 // Support chunked media uploading.
                 foreach (var key in request.Headers.AllKeys)
                 {
-                    // A non-empty Content-Length header on the request marks a file upload. Only
-                    // that case streams the file instead of the Content string.
-                    if (!key.Equals("Content-Length")) continue;
+                    // A non-empty Content-Length header on a PUT marks a file upload (a POST carries
+                    // one too, for its Content). Only that case streams the file instead of the
+                    // Content string.
+                    if (!key.Equals("Content-Length") || request.Method != "PUT") continue;
                     var contentLengthString = request.Headers[key];
                     if (contentLengthString == string.Empty) break;
 

@@ -13,6 +13,7 @@ using Windows.Security.Cryptography.Core;
 using System.Runtime.InteropServices.WindowsRuntime;
 
 using YoutubeUploader.Utils;
+using JeffWilcox.Utilities.ThirdParty;
 
 
 namespace NTube

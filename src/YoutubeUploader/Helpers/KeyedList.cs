@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace YoutubeUploader.Helpers
 {
@@ -19,6 +20,14 @@ namespace YoutubeUploader.Helpers
         public KeyedList(TKey key, IEnumerable<TItem> items) : base(items)
         {
             Key = key;
+        }
+
+        /// <summary>
+        /// Takes the key from the grouping.
+        /// </summary>
+        public KeyedList(IGrouping<TKey, TItem> grouping) : base(grouping)
+        {
+            Key = grouping.Key;
         }
     }
 }

@@ -32,8 +32,8 @@ namespace YouTubeUploader
                                             "&prompt=select_account" +
                                             "&scope=https://gdata.youtube.com" + "%20" +
                                                     "https://www.googleapis.com/auth/userinfo.profile";
-        const string YoutubeUploaderClientSecret = "YOUR_CLIENT_SECRET";
-        const string YoutubeUploaderClientId = "YOUR_CLIENT_ID";
+        internal const string YoutubeUploaderClientSecret = "YOUR_CLIENT_SECRET";
+        internal const string YoutubeUploaderClientId = "YOUR_CLIENT_ID";
         private string passedFilePath;
         string tag;
 

@@ -169,9 +169,9 @@ namespace YoutubeUploader
                 // with the stored title and privacy.
                 if (Utils.Utils.CheckMaxAllowedUploadLimit(this.videoFileDuration) && userTriggeredUploading)
                 {
-                    // The mapped network type is read twice. Only WIFI and GPRS restart the
+                    // The mapped network type is read twice. Only WLAN and GPRS restart the
                     // upload; any other type leaves it idle.
-                    if (Utils.Utils.GetCurrentNetworkTypeInMappedType() == Utils.Utils.NetworkTypeMapped.WIFI || Utils.Utils.GetCurrentNetworkTypeInMappedType() == Utils.Utils.NetworkTypeMapped.GPRS)
+                    if (Utils.Utils.GetCurrentNetworkTypeInMappedType() == Utils.Utils.NetworkTypeMapped.WLAN || Utils.Utils.GetCurrentNetworkTypeInMappedType() == Utils.Utils.NetworkTypeMapped.GPRS)
                     {
                         UploadingProgressBar.Value = 0;
 
@@ -412,7 +412,7 @@ namespace YoutubeUploader
                 else
                 {
                     // Show network switch notification.
-                    if (previousNetworkType == Utils.Utils.NetworkTypeMapped.WIFI && previousNetworkType != Utils.Utils.GetCurrentNetworkTypeInMappedType())
+                    if (previousNetworkType == Utils.Utils.NetworkTypeMapped.WLAN && previousNetworkType != Utils.Utils.GetCurrentNetworkTypeInMappedType())
                     {
                         this.Dispatcher.BeginInvoke(() =>
                         {
@@ -695,7 +695,7 @@ namespace YoutubeUploader
                 if (Utils.Utils.FileExisting(this.passedFilePath))
                 {
                     // The starting network is recorded so that GPRSConnected can detect a later
-                    // switch away from WIFI.
+                    // switch away from WLAN.
                     this.previousNetworkType = Utils.Utils.GetCurrentNetworkTypeInMappedType();
                     this.UpdateUIWhenUploadingHasStarted();
                     this.SelectAndTriggerAction();
