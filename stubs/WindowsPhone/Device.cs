@@ -122,7 +122,7 @@ namespace WindowsPhone
             return true;
         });
 
-        /// <summary>Defaults again, records cleared, host mappings and queued dispatcher work dropped.</summary>
+        /// <summary>Defaults again, records cleared, host mappings, network subscribers and queued dispatcher work dropped.</summary>
         public static void Reset()
         {
             SavedPicturesFolder = PicturesLibraryFolder = null;
@@ -135,6 +135,7 @@ namespace WindowsPhone
             lock (LaunchedTasks) LaunchedTasks.Clear();
             lock (AnalyticsHandleAsyncProxy.Logged) AnalyticsHandleAsyncProxy.Logged.Clear();
             lock (hosts) hosts.Clear();
+            DeviceNetworkInformation.Reset();
             Dispatcher.Main.Reset();
         }
 

@@ -49,6 +49,8 @@ namespace Microsoft.Phone.Net.NetworkInformation
     {
         public static event EventHandler<NetworkNotificationEventArgs> NetworkAvailabilityChanged;
 
+        internal static void Reset() => NetworkAvailabilityChanged = null;
+
         internal static void Raise(NetworkNotificationType type, NetworkInterfaceType interfaceType, bool roaming)
             => NetworkAvailabilityChanged?.Invoke(null, new NetworkNotificationEventArgs(type, new NetworkInterfaceInfo(interfaceType, roaming)));
     }
