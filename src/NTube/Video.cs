@@ -203,12 +203,11 @@ namespace NTube
             }
 
 
-            // The comment feed link is read only when gd:comments is present. The feedLink is then
-            // searched for as a direct child of the entry, not inside gd:comments.
+            // The comment feed link is the gd:feedLink inside gd:comments.
             ele = entry.Element(NameSpaces.gdNS.GetName("comments"));
             if (ele != null)
             {
-                ele = entry.Element(NameSpaces.gdNS.GetName("feedLink"));
+                ele = ele.Element(NameSpaces.gdNS.GetName("feedLink"));
                 if (ele != null)
                 {
                     this.gdCommentFeed = new FeedLink(ele);

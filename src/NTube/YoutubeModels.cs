@@ -274,11 +274,10 @@ namespace NTube
         //YTVideo author.
         public Author(XElement entry)
         {
-            // The atom name child is required; uri is read as an attribute, so a uri child element
-            // is not picked up.
+            // The atom name child is required; the uri child is optional.
             name = entry.Element(NameSpaces.atomNS.GetName("name")).Value;
 
-            XAttribute uriAttrib = entry.Attribute(NameSpaces.atomNS.GetName("uri"));
+            XElement uriAttrib = entry.Element(NameSpaces.atomNS.GetName("uri"));
             if (uriAttrib != null)
             {
                 uri = uriAttrib.Value;
@@ -308,7 +307,7 @@ namespace NTube
             scheme = entry.Attribute("scheme").Value;
             term = entry.Attribute("term").Value;
 
-            XAttribute labelAttrib = entry.Attribute(NameSpaces.atomNS.GetName("label"));
+            XAttribute labelAttrib = entry.Attribute("label");
             if (labelAttrib != null)
             {
                 label = labelAttrib.Value;
