@@ -94,10 +94,13 @@ namespace YoutubeUploader.Tests
             return (T)Page.FindName(name);
         }
 
-        /// <summary>Runs the UI queue until the condition holds.</summary>
+        /// <summary>Runs the UI queue until the condition holds, also when only another thread changes it.</summary>
         public void Until(Func<bool> condition, int seconds = 20)
         {
-            Assert.True(Deployment.Current.Dispatcher.RunUntil(condition, TimeSpan.FromSeconds(seconds)));
+            for (int i = 0; i < seconds * 20 && !Deployment.Current.Dispatcher.RunUntil(condition, TimeSpan.FromMilliseconds(50)); i++)
+            {
+            }
+            Assert.True(condition());
         }
 
         public void Dispose()

@@ -152,8 +152,10 @@ namespace YouTubeUploader
                          new Uri("/Pages/TrimmedVideoPreview.xaml?filePath=" + passedFilePath + "&tag=" + tag,
                              UriKind.Relative));
                 }                    
-
-                NotifyOAuth2Ready();                
+                else
+                {
+                    NotifyOAuth2Ready();
+                }
 
             });
             

@@ -153,11 +153,12 @@ namespace YoutubeUploader
                 }
 
                 // A tag containing "oauth2" marks a return from the sign-in flow. The page then
-                // shows the progress panel and drops the sign-in page from history.
+                // shows the progress panel, drops the sign-in page from history and uploads.
                 if (tag.Contains("oauth2"))
                 {
                     this.UpdateUIWhenUploadingHasStarted();
                     this.RemoveLoginPageFromHistory();
+                    this.OnOAuth2AuthenticationReady(OAuth2AccountHelper.OAuth2AccessToken);
                 }
             }
             else if (e.NavigationMode == NavigationMode.Back && !this.pageNotLoaded)
@@ -869,6 +870,11 @@ namespace YoutubeUploader
             this.UpdateUIAsDefaultView();
             this.DisableAppBarUploadAttributesButtons();
 
+            if (_uploadVideoPost != null)
+            {
+                _uploadVideoPost.Cancel();
+            }
+
             // NOTE: We should not remove the preview page because automatically acquiring an( OAuth 2.0 )authentication token by navigating back.
             if (base.NavigationService.BackStack.Count() > 1)
             {
@@ -934,6 +940,9 @@ namespace YoutubeUploader
                     this.InitializeUploadVideoPost();
                 }
 
+                // The whole video remains until the first progress report, so the network handlers
+                // see the upload under way from its start.
+                this.remainingUploadDurationInMS = long.Parse(this.videoFileDuration);
                 _uploadVideoPost.Post(this.existedVideoUri, App.Current.VideoTitle, App.Current.VideoPrivacy, authToken);
             }
         }
