@@ -262,16 +262,13 @@ namespace System.Windows
         {
             var r = new ResourceDictionary();
             FontFamily normal = new FontFamily("Segoe WP"), semiLight = new FontFamily("Segoe WP SemiLight"), semiBold = new FontFamily("Segoe WP Semibold");
-            r.Add("PhoneFontFamilyNormal", normal); r.Add("PhoneFontFamilySemiLight", semiLight); r.Add("PhoneFontFamilySemiBold", semiBold);
-            r.Add("PhoneFontFamilyLight", new FontFamily("Segoe WP Light"));
-            double[] sizes = { 18.667, 20, 22.667, 25.333, 32, 42.667, 72, 186.667 };
-            string[] sizeNames = { "Small", "Normal", "Medium", "MediumLarge", "Large", "ExtraLarge", "ExtraExtraLarge", "Huge" };
+            r.Add("PhoneFontFamilyNormal", normal);
+            double[] sizes = { 20, 22.667, 32, 42.667, 72 };
+            string[] sizeNames = { "Normal", "Medium", "Large", "ExtraLarge", "ExtraExtraLarge" };
             for (int i = 0; i < sizes.Length; i++) r.Add("PhoneFontSize" + sizeNames[i], sizes[i]);
-            string[] brushes = { "Foreground", "#FFFFFFFF", "Background", "#FF000000", "Subtle", "#99FFFFFF", "Accent", "#FF1BA1E2", "Contrast", "#FF000000",
-                "ContrastBackground", "#FFFFFFFF", "Disabled", "#66FFFFFF", "Chrome", "#FF1F1F1F", "Border", "#BFFFFFFF", "TextBox", "#BFFFFFFF" };
+            string[] brushes = { "Foreground", "#FFFFFFFF", "Subtle", "#99FFFFFF", "Accent", "#FF1BA1E2" };
             for (int i = 0; i < brushes.Length; i += 2) r.Add("Phone" + brushes[i] + "Brush", XamlLoader.ConvertValue(brushes[i + 1], typeof(Brush), null));
             r.Add("PhoneHorizontalMargin", new Thickness(12, 0, 12, 0));
-            r.Add("PhoneMargin", new Thickness(12));
             void TextStyle(string key, FontFamily family, string size, string brush) => r.Add(key, new Style(typeof(TextBlock))
             {
                 Setters =
@@ -285,16 +282,11 @@ namespace System.Windows
             TextStyle("PhoneTextNormalStyle", normal, "Normal", "Foreground");
             TextStyle("PhoneTextSubtleStyle", normal, "Normal", "Subtle");
             TextStyle("PhoneTextAccentStyle", semiBold, "Normal", "Accent");
-            TextStyle("PhoneTextContrastStyle", semiBold, "Normal", "Contrast");
-            TextStyle("PhoneTextSmallStyle", normal, "Small", "Subtle");
             TextStyle("PhoneTextMediumStyle", normal, "Medium", "Foreground");
             TextStyle("PhoneTextLargeStyle", semiLight, "Large", "Foreground");
             TextStyle("PhoneTextExtraLargeStyle", semiLight, "ExtraLarge", "Foreground");
-            TextStyle("PhoneTextGroupHeaderStyle", semiLight, "Large", "Subtle");
             TextStyle("PhoneTextTitle1Style", semiLight, "ExtraExtraLarge", "Foreground");
             TextStyle("PhoneTextTitle2Style", semiLight, "Large", "Foreground");
-            TextStyle("PhoneTextTitle3Style", normal, "Medium", "Foreground");
-            TextStyle("PhoneTextHugeStyle", semiBold, "Huge", "Foreground");
             return r;
         }
     }
