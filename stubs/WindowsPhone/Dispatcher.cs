@@ -18,11 +18,9 @@ namespace System.Windows.Threading
         readonly Queue<Action> queue = new Queue<Action>();
         internal readonly List<DispatcherTimer> Timers = new List<DispatcherTimer>();
         readonly SynchronizationContext context;
-        Thread uiThread;
 
         Dispatcher() { context = new DispatcherSynchronizationContext(this); }
 
-        public bool CheckAccess() => Thread.CurrentThread == uiThread;
 
         public DispatcherOperation BeginInvoke(Action a)
         {
@@ -107,7 +105,6 @@ namespace System.Windows.Threading
         internal T OnUIThread<T>(Func<T> f)
         {
             SynchronizationContext previous = SynchronizationContext.Current;
-            uiThread = Thread.CurrentThread;
             SynchronizationContext.SetSynchronizationContext(context);
             try { return f(); }
             finally { SynchronizationContext.SetSynchronizationContext(previous); }

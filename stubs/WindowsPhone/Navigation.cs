@@ -178,14 +178,13 @@ namespace Microsoft.Phone.Controls
             page.RaiseLoaded();
         }
 
-        // The hardware Back key: the page may cancel it; otherwise the frame goes back (or the app closes).
+        // The hardware Back key: the page may cancel it; otherwise the frame goes back.
         internal void PressBack()
         {
             var e = new CancelEventArgs();
             (Content as PhoneApplicationPage)?.OnBackKeyPress(e);
             if (e.Cancel) return;
             if (CanGoBack) GoBack();
-            else foreach (PhoneApplicationService s in Application.Current.ApplicationLifetimeObjects.OfType<PhoneApplicationService>()) s.RaiseClosing();
         }
     }
 

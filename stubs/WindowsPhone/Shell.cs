@@ -89,10 +89,6 @@ namespace Microsoft.Phone.Shell
     }
 
     public class LaunchingEventArgs : EventArgs { }
-    public class ClosingEventArgs : EventArgs { }
-    public class DeactivatedEventArgs : EventArgs { }
-
-    public class ActivatedEventArgs : EventArgs { }
 
     public class PhoneApplicationService
     {
@@ -101,11 +97,7 @@ namespace Microsoft.Phone.Shell
         public IdleDetectionMode UserIdleDetectionMode { get; set; }
         public IdleDetectionMode ApplicationIdleDetectionMode { get; set; }
         public event EventHandler<LaunchingEventArgs> Launching;
-        public event EventHandler<ActivatedEventArgs> Activated;
-        public event EventHandler<DeactivatedEventArgs> Deactivated;
-        public event EventHandler<ClosingEventArgs> Closing;
 
         internal void RaiseLaunching() => Launching?.Invoke(this, new LaunchingEventArgs());
-        internal void RaiseClosing() => Closing?.Invoke(this, new ClosingEventArgs());
     }
 }
