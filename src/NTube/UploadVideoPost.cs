@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Linq;
 using YoutubeUploader.Utils;
 
 namespace NTube
@@ -31,9 +32,8 @@ namespace NTube
 			// becomes the video title.
 			var videoTitle = string.IsNullOrEmpty(title) ? Utils.GetBriefFileName(filePath, true) : title;
 
-			// {0} is the title and {1} the privacy element name. The title is inserted without XML
-			// escaping, so characters like < or & change the document.
-			resources = String.Format(postXML, videoTitle, privacy);
+			// {0} is the title, escaped for XML, and {1} the privacy element name.
+			resources = String.Format(postXML, new XText(videoTitle), privacy);
 
 			// this URI enables resumable upload support.
 			const string uri = "https://uploads.gdata.youtube.com/resumable/feeds/api/users/default/uploads";

@@ -93,9 +93,8 @@ namespace NTube
 
             Request.Method = "POST";
             Request.ContentType = "application/atom+xml";
-            // Counts UTF-16 characters, not bytes. It equals the UTF-8 body length only when
-            // Content is pure ASCII.
-            Request.ContentLength = content.Length;
+            // The length of the UTF-8 bytes that SetContentCallback writes.
+            Request.ContentLength = Encoding.UTF8.GetByteCount(content);
             Request.AllowReadStreamBuffering = true;
 
             // The body is written in SetContentCallback once the request stream is available.

@@ -92,14 +92,14 @@ namespace YoutubeUploader.Tests
                 phone.Until(() => phone.Page is UploadAttributes);
                 Assert.Equal("Holiday", phone.Find<TextBox>("UploadVideoTitle").Text);
                 Assert.False(phone.Find<ToggleSwitch>("PrivacySwitch").IsChecked);
-                phone.Find<TextBox>("UploadVideoTitle").Text = "Holiday at sea";
+                phone.Find<TextBox>("UploadVideoTitle").Text = "Phở & Bún <ngon>";
                 Device.Click(phone.Find<ToggleSwitch>("PrivacySwitch"));
                 Device.PressBack();
                 phone.Until(() => phone.Page is TrimmedVideoPreview);
 
                 Device.Click(Button(phone, 0));
                 phone.Until(() => phone.Google.Uploads.Count == 1);
-                Assert.Equal("Holiday at sea", phone.Google.Uploads[0].Title);
+                Assert.Equal("Phở & Bún <ngon>", phone.Google.Uploads[0].Title);
                 Assert.Equal("private", phone.Google.Uploads[0].Privacy);
                 phone.Until(() => Done(phone));
             }
@@ -115,7 +115,8 @@ namespace YoutubeUploader.Tests
 
                 var upload = phone.Google.Uploads.Single();
                 Assert.Equal("private", upload.Privacy);
-                Assert.EndsWith("clip.mp4", upload.Title);
+                Assert.Equal("clip.mp4", upload.Title);
+                Assert.Equal("clip.mp4", upload.Slug);
                 Assert.Equal(File.ReadAllBytes(file), upload.Bytes);
                 Assert.Equal(phone.Google.UserName, OAuth2AccountHelper.OAuth2UserName);
                 Assert.True(OAuth2AccountHelper.HasOAuth2RefreshToken());

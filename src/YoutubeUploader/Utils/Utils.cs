@@ -255,9 +255,9 @@ namespace YoutubeUploader.Utils
 
         public static string GetBriefFileName(string fileFullPath, bool restrictLength = false)
         {
-            // Only backslash separators are recognised. Split always yields at least one element,
+            // Backslash and slash separators are recognised. Split always yields at least one element,
             // so a path with no separator is returned whole.
-            string[] parts = fileFullPath.Split('\\');
+            string[] parts = fileFullPath.Split('\\', '/');
             string fileName = string.Empty;
 
             if (parts.Length > 0)
