@@ -25,6 +25,7 @@ namespace YoutubeUploader
         private ObservableCollection<Profile> profiles = new ObservableCollection<Profile>();
         private MainViewModel mainViewModel;
         private bool IsMaximized = false;
+        private int currentPageNumber = 1;
         public MainWindow()
         {
             
@@ -85,6 +86,7 @@ namespace YoutubeUploader
         private void loadDataPage(int page)
         {
             profiles.Clear();
+            currentPageNumber = page;
             int soLuongHienThi = int.Parse(mainViewModel.soLuongHienThi);
             List<Dictionary<string, object>> data = sql.ReadDataPage("SELECT * FROM Profile;", page, soLuongHienThi);
             int stt = 0;
@@ -630,8 +632,12 @@ namespace YoutubeUploader
         private void PageButton_Click(object sender, RoutedEventArgs e)
         {
             Button button = sender as Button;
-            string currentPage = button.Content.ToString();
-            int currentPage_int = int.Parse(currentPage);
+            showPage(int.Parse(button.Content.ToString()));
+        }
+
+        private void showPage(int currentPage_int)
+        {
+            string currentPage = currentPage_int.ToString();
             //load data cua page này
             loadDataPage(currentPage_int);
             //lấy tổng số nút
@@ -643,7 +649,7 @@ namespace YoutubeUploader
                 string content = btn.Content.ToString();
                 contents.Add(content);
                 buttons.Add(btn);
-                if (currentPage_int > 1 && !content.Contains("PackIconMaterial"))
+                if (!content.Contains("PackIconMaterial"))
                 {
                     btn.Content = j;
                     j++;
@@ -666,23 +672,30 @@ namespace YoutubeUploader
 
 
         }
+        private int pageCount()
+        {
+            int soLuongHienThi = int.Parse(mainViewModel.soLuongHienThi);
+            int total = int.Parse(sql.ReadData("SELECT COUNT(*) AS total FROM Profile;")[0]["total"].ToString());
+            return Math.Max(1, (total + soLuongHienThi - 1) / soLuongHienThi);
+        }
+
         private void BackPage_Click(object sender, RoutedEventArgs e)
         {
-            
+            showPage(Math.Max(1, currentPageNumber - 1));
         }
 
         private void NextPage_Click(object sender, RoutedEventArgs e)
         {
-            
+            showPage(Math.Min(pageCount(), currentPageNumber + 1));
         }
         private void BackPageDouble_Click(object sender, RoutedEventArgs e)
         {
-
+            showPage(1);
         }
 
         private void NextPageDouble_Click(object sender, RoutedEventArgs e)
         {
-
+            showPage(pageCount());
         }
 
         private void CheckBox_Click_1(object sender, RoutedEventArgs e)
