@@ -18,6 +18,8 @@ namespace NTube
         public static XNamespace gdNS = XNamespace.Get("http://schemas.google.com/g/2005");
         public static XNamespace ytNS = XNamespace.Get("http://gdata.youtube.com/schemas/2007");
         public static XNamespace appNS = XNamespace.Get("http://www.w3.org/2007/app");
+        public static XNamespace georssNS = XNamespace.Get("http://www.georss.org/georss");
+        public static XNamespace gmlNS = XNamespace.Get("http://www.opengis.net/gml");
     }
 
     /// <summary>
@@ -63,7 +65,7 @@ namespace NTube
         }
         public GeoRss(XElement entry)
         {
-            XElement node = entry.Element("Point");
+            XElement node = entry.Element(NameSpaces.gmlNS.GetName("Point"));
             point = new GmlPoint(node);
         }
     }

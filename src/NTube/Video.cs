@@ -299,8 +299,7 @@ namespace NTube
 
 
 
-            // Searched by a plain name with no namespace.
-            ele = entry.Element(XName.Get("where"));
+            ele = entry.Element(NameSpaces.georssNS.GetName("where"));
             if (ele != null)
             {
                 this.geoRss = new GeoRss(ele);
@@ -335,15 +334,19 @@ namespace NTube
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Equal videos share the text of their id, so they share its hash code.
+            return this.XElement == null ? 0 : this.XElement.Element(NameSpaces.atomNS.GetName("id")).Value.GetHashCode();
         }
 
         /// <summary>
-        /// Two videos are equal when the text of their Atom id elements matches.
+        /// Two videos are equal when the text of their Atom id elements matches. A video without an
+        /// entry equals only itself; null and other types are never equal.
         /// </summary>
         public override bool Equals(object obj)
         {
-            Video item = (Video)obj;
+            Video item = obj as Video;
+            if (item == null || this.XElement == null || item.XElement == null)
+                return ReferenceEquals(this, obj);
             return this.XElement.Element(NameSpaces.atomNS.GetName("id")).Value == item.XElement.Element(NameSpaces.atomNS.GetName("id")).Value;
         }
 
@@ -363,7 +366,7 @@ namespace NTube
             }
 
 
-            return a.XElement.Element(NameSpaces.atomNS.GetName("id")).Value == b.XElement.Element(NameSpaces.atomNS.GetName("id")).Value;
+            return a.Equals(b);
         }
 
         public static bool operator !=(Video a, Video b)

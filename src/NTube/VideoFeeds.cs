@@ -6,6 +6,8 @@ namespace NTube
     {
         public VideoFeeds()
         {
+            // The list is shared by every instance, so each one fills it afresh.
+            List.Clear();
             List.Add("https://gdata.youtube.com/feeds/api/standardfeeds/top_rated");
             List.Add("https://gdata.youtube.com/feeds/api/standardfeeds/top_favorites");
             List.Add("https://gdata.youtube.com/feeds/api/standardfeeds/most_viewed");

@@ -188,7 +188,7 @@ namespace NTube
 
             try
             {
-                int viewsCount = int.Parse(video.ytStatistics.viewCount);
+                long viewsCount = long.Parse(video.ytStatistics.viewCount);
 
                 if (viewsCount == 1)
                 {

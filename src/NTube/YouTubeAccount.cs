@@ -116,12 +116,14 @@ namespace NTube
 
             if (HasCredentials())
             {
-                string auth = String.Format("https://www.google.com/accounts/ClientLogin?Email={0}&Passwd={1}&service=youtube&source={2}",
+                // The credentials go in the form body of a POST, not in the address.
+                string auth = String.Format("Email={0}&Passwd={1}&service=youtube&source={2}",
                     HttpUtility.UrlEncode(Username),
                     HttpUtility.UrlEncode(Password),
                     HttpUtility.UrlEncode(Source));
 
-                AuthenticationRequest.StartGetRequest(auth);
+                AuthenticationRequest.StartPostRequest("https://www.google.com/accounts/ClientLogin", auth, DeveloperKey, null,
+                    PostType.None, "", "application/x-www-form-urlencoded");
             }
             else
             {

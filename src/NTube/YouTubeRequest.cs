@@ -57,7 +57,7 @@ namespace NTube
         }
 
         public void StartPostRequest(string uri, string content, string developerKey, string authenticationToken,
-            PostType postType = PostType.None, string filePath = "")
+            PostType postType = PostType.None, string filePath = "", string contentType = "application/atom+xml")
         {
             // Each instance holds only one request at a time, so starting a new one cancels the
             // previous request.
@@ -68,12 +68,13 @@ namespace NTube
 
             Request = (HttpWebRequest)WebRequest.Create(myUri);
 
-            // Configure This Request.
-            if (String.IsNullOrEmpty(authenticationToken))
-                Request.Headers[HttpRequestHeader.Authorization] = "GoogleLogin auth=" + authenticationToken;
-            else
-            {
+            // Configure This Request. An OAuth 2.0 upload carries its token as Bearer; any other
+            // post carries its ClientLogin token, when it has one.
+            if (postType == PostType.VideoUploadPostOAuth2)
                 Request.Headers[HttpRequestHeader.Authorization] = "Bearer " + authenticationToken;
+            else if (!String.IsNullOrEmpty(authenticationToken))
+            {
+                Request.Headers[HttpRequestHeader.Authorization] = "GoogleLogin auth=" + authenticationToken;
             }
             Request.Headers["GData-Version"] = "2";
             Request.Headers["X-GData-Key"] = "key=" + HttpUtility.UrlEncode(developerKey);
@@ -92,7 +93,7 @@ namespace NTube
             }
 
             Request.Method = "POST";
-            Request.ContentType = "application/atom+xml";
+            Request.ContentType = contentType;
             // The length of the UTF-8 bytes that SetContentCallback writes.
             Request.ContentLength = Encoding.UTF8.GetByteCount(content);
             Request.AllowReadStreamBuffering = true;
@@ -400,7 +401,7 @@ namespace NTube
                 }
                 
                 // Setup async wait for server response.
-                Request.BeginGetResponse(WebRequestCallback, Request);
+                request.BeginGetResponse(WebRequestCallback, request);
 
                 // Sound request started.
                 NotifyRequestStarted();

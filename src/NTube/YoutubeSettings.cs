@@ -129,8 +129,8 @@ namespace NTube
             {
                 //get secret
                 byte[] encryptedData = ReadSecretFromFile(OAuth2TokenEncryptedFile, EncryptionActionType.ACCESSTOKEN);
-                // CreateSecretFiles leaves empty files, so a never-set token reads as zero bytes
-                // and returns an empty string without calling Unprotect.
+                // CreateSecretFiles leaves empty files, so a never-set token reads as zero bytes,
+                // as does a missing file, and returns an empty string without calling Unprotect.
                 if (encryptedData.Length > 0)
                 {
                     // Null entropy must match the null passed to Protect in the setter, or the
@@ -163,8 +163,8 @@ namespace NTube
             {
                 //get secret
                 byte[] encryptedData = ReadSecretFromFile(OAuth2RefreshTokenEncryptedFile, EncryptionActionType.REFRESHTOKEN);
-                // Zero bytes means the file was created but never written, so an empty string is
-                // returned.
+                // Zero bytes means the file was never written, was cleared or could not be read,
+                // so an empty string is returned.
                 if (encryptedData.Length > 0)
                 {
                     byte[] data = ProtectedData.Unprotect(encryptedData, null);
@@ -192,8 +192,8 @@ namespace NTube
             {
                 //get secret
                 byte[] encryptedData = ReadSecretFromFile(OAuth2UserNameEncryptedFile, EncryptionActionType.OAUTH2USERNAME);
-                // Zero bytes means the file was created but never written, so an empty string is
-                // returned.
+                // Zero bytes means the file was never written, was cleared or could not be read,
+                // so an empty string is returned.
                 if (encryptedData.Length > 0)
                 {
                     byte[] data = ProtectedData.Unprotect(encryptedData, null);
@@ -267,7 +267,7 @@ namespace NTube
             }
         }
         /// <summary>
-        /// Create the encrypted secret files in isolated storage
+        /// Create the encrypted secret files in isolated storage, empty
         /// </summary>
         public bool ClearAccount()
         {
@@ -296,7 +296,7 @@ namespace NTube
             bool valueChanged = false;
             if (isolatedStore.Contains(key))
             {
-                if (isolatedStore[key] != value)
+                if (!object.Equals(isolatedStore[key], value))
                 {
                     isolatedStore[key] = value;
                     valueChanged = true;
@@ -409,7 +409,7 @@ namespace NTube
             catch (ObjectDisposedException) { }
             catch (IOException) { }
 
-            return new byte[1];
+            return new byte[0];
         }
         private void InitializeEncryptedFiles()
         {
@@ -418,8 +418,7 @@ namespace NTube
             {
                 using (IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication())
                 {
-                    // If any one of the three files is missing, all three go through OpenOrCreate.
-                    // Files that already exist keep their content.
+                    // If any one of the three files is missing, all three are created again, empty.
                     if (!file.FileExists(OAuth2TokenEncryptedFile) || !file.FileExists(OAuth2RefreshTokenEncryptedFile) || !file.FileExists(OAuth2UserNameEncryptedFile))
                     {
                         CreateSecretFiles(file);
@@ -433,14 +432,14 @@ namespace NTube
         {
             try
             {
-                // OpenOrCreate does not truncate, so an existing file keeps its bytes.
-                IsolatedStorageFileStream stream = new IsolatedStorageFileStream(OAuth2TokenEncryptedFile, FileMode.OpenOrCreate, FileAccess.ReadWrite, file);
+                // Create truncates, so an existing file loses its bytes.
+                IsolatedStorageFileStream stream = new IsolatedStorageFileStream(OAuth2TokenEncryptedFile, FileMode.Create, FileAccess.ReadWrite, file);
                 stream.Close();
 
-                stream = new IsolatedStorageFileStream(OAuth2RefreshTokenEncryptedFile, FileMode.OpenOrCreate, FileAccess.ReadWrite, file);
+                stream = new IsolatedStorageFileStream(OAuth2RefreshTokenEncryptedFile, FileMode.Create, FileAccess.ReadWrite, file);
                 stream.Close();
 
-                stream = new IsolatedStorageFileStream(OAuth2UserNameEncryptedFile, FileMode.OpenOrCreate, FileAccess.ReadWrite, file);
+                stream = new IsolatedStorageFileStream(OAuth2UserNameEncryptedFile, FileMode.Create, FileAccess.ReadWrite, file);
                 stream.Close();
             }
             catch (IsolatedStorageException)

@@ -219,13 +219,14 @@ namespace GoogleServices
                 : JsonSerializer.Serialize(new { access_token = access, token_type = "Bearer", expires_in = 3600, refresh_token = Issue("refresh", client) }));
         }
 
-        // Accepts an issued access or ClientLogin token as "Bearer x" or "GoogleLogin auth=x".
+        // Accepts an issued access token as "Bearer x" and a ClientLogin token as "GoogleLogin auth=x".
         bool Authorized(Received r)
         {
             string h = Header(r, "Authorization");
             string token = h.StartsWith("Bearer ") ? h.Substring(7) : h.StartsWith("GoogleLogin auth=") ? h.Substring(17) : null;
+            string kind = h.StartsWith("Bearer ") ? "access" : "clientlogin";
             lock (gate)
-                return !string.IsNullOrEmpty(token) && tokens.Exists(t => t.Value == token && t.Valid && (t.Kind == "access" || t.Kind == "clientlogin"));
+                return !string.IsNullOrEmpty(token) && tokens.Exists(t => t.Value == token && t.Valid && t.Kind == kind);
         }
 
         string Issue(string kind, string client)

@@ -30,7 +30,8 @@ namespace YoutubeUploader.Tests
                 "<media:player url='https://www.youtube.com/watch?v=abc12&amp;feature=player'/>" +
                 "<media:thumbnail url='http://i.ytimg.com/vi/abc12/0.jpg' height='360' width='480' yt:name='hqdefault'/>" +
                 "<media:thumbnail url='http://i.ytimg.com/vi/abc12/1.jpg' height='90' width='120' time='00:00:30'/>" +
-                "<yt:duration seconds='125'/></media:group><yt:statistics favoriteCount='0' viewCount='1234'/>";
+                "<yt:duration seconds='125'/></media:group><yt:statistics favoriteCount='0' viewCount='1234'/>" +
+                "<georss:where xmlns:georss='http://www.georss.org/georss' xmlns:gml='http://www.opengis.net/gml'><gml:Point><gml:pos>32.6554 -83.7776</gml:pos></gml:Point></georss:where>";
             var video = new Video(Entry("video:abc12", body));
 
             Assert.Equal(new[] { "tag:youtube.com,2008:video:abc12", "Clip", "2013-05-01T10:00:00.000Z", "125", "ann", "abc12", "1234" },
@@ -40,11 +41,15 @@ namespace YoutubeUploader.Tests
             Assert.Equal("https://www.youtube.com/watch?v=abc12", video.links.Single().href);
             Assert.Equal("Ann https://gdata.youtube.com/feeds/api/users/ann", video.authors.Single().name + " " + video.authors.Single().uri);
             Assert.Equal("3", video.gdCommentFeed.countHint);
+            Assert.Equal(new[] { "32.6554", "-83.7776" }, video.geoRss.point.Pos);
 
             var same = new Video(Entry("video:abc12", ""));
             var other = new Video(Entry("video:xyz", body));
             Assert.True(video == same && video.Equals(same));
             Assert.True(video != other && !video.Equals(other) && video != null);
+            Assert.Equal(video.GetHashCode(), same.GetHashCode());
+            Assert.Single(new[] { video, same }.Distinct());
+            Assert.False(video.Equals(null) || video.Equals("text") || video.Equals(new Video()) || new Video().Equals(video) || new Video() == video);
 
             var comment = new Comment(Entry("comment:c1", "<content>Nice</content><author><name>Bob</name></author><yt:spam/>"));
             Assert.Equal("Nice Bob True", comment.content + " " + comment.authors.Single().name + " " + comment.isSpam);
@@ -67,6 +72,7 @@ namespace YoutubeUploader.Tests
                     YouTubeAccount.Password = phone.Google.Password;
                     account.AuthenticateAndGetUserId();
                     Assert.True(ready.WaitOne(10000) && user.WaitOne(10000));
+                    Assert.DoesNotContain(phone.Google.Requests, r => r.Path.Contains("Passwd"));
                     Assert.Contains(phone.Google.Tokens, t => t.Kind == "clientlogin" && t.Value == YouTubeAccount.AuthToken);
                     Assert.Equal(phone.Google.UserId, YouTubeAccount.UserId);
 
@@ -151,6 +157,18 @@ namespace YoutubeUploader.Tests
 
                 second.OAuth2Token = string.Empty;
                 Assert.Equal(string.Empty, new YouTubeSettings().OAuth2Token);
+                second.ClearAccount();
+                Assert.Equal(new[] { "", "" }, new[] { new YouTubeSettings().OAuth2RefreshToken, new YouTubeSettings().OAuth2UserName });
+
+                second.OAuth2UserName = "name-secret";
+                using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                {
+                    foreach (string name in store.GetFileNames("*"))
+                    {
+                        store.DeleteFile(name);
+                    }
+                }
+                Assert.Equal(string.Empty, second.OAuth2UserName);
             }
             finally
             {
