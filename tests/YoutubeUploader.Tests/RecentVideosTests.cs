@@ -30,11 +30,21 @@ namespace YoutubeUploader.Tests
                 Device.Tap(tiles[2]);
                 phone.Until(() => phone.Page is TrimmedVideoPreview);
                 Assert.Equal(Path.Combine(phone.Root, "Pictures", "Camera Roll", "clip2.mp4"), phone.Page.NavigationContext.QueryString["filePath"]);
+
+                // A new video rebuilds the tiles on the way back; a tap still opens one preview.
+                string newest = phone.AddMp4("newest.mp4", 5000);
+                Device.PressBack();
+                phone.Until(() => phone.Page is SelectRecentVideo);
+                Device.Tap(phone.Find<Image>("Image1"));
+                phone.Until(() => phone.Page is TrimmedVideoPreview);
+                Deployment.Current.Dispatcher.RunUntilIdle();
+                Assert.Equal(newest, phone.Page.NavigationContext.QueryString["filePath"]);
+                Assert.Single(App.RootFrame.BackStack);
             }
         }
 
         [Fact]
-        public void Start_page_says_no_videos_found_when_none_has_a_duration()
+        public void Start_page_says_no_videos_found_when_none_has_a_duration_or_the_last_one_is_deleted()
         {
             using (var phone = new PhoneSession())
             {
@@ -43,6 +53,16 @@ namespace YoutubeUploader.Tests
 
                 Assert.Equal(Visibility.Visible, phone.Find<TextBlock>("NoVideos").Visibility);
                 Assert.Equal(Visibility.Collapsed, phone.Find<Grid>("RecentVideos").Visibility);
+            }
+            using (var phone = new PhoneSession())
+            {
+                string file = phone.AddMp4("clip.mp4", 5000);
+                phone.Start();
+                File.Delete(file);
+                Device.Tap(phone.Find<MediaElement>("Video"));
+
+                Assert.IsType<SelectRecentVideo>(phone.Page);
+                Assert.Equal(Visibility.Visible, phone.Find<TextBlock>("NoVideos").Visibility);
             }
         }
     }

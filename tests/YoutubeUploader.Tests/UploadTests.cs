@@ -200,18 +200,26 @@ namespace YoutubeUploader.Tests
                 UploadPaused(phone, 2);
                 Device.Click(phone.Find<MenuItem>("ContextMenuItemCancel"));
                 Assert.False(StatusPanelShown(phone));
+                // The cancelled upload is broken off at once: its file never arrives.
+                phone.Until(() => phone.Google.Requests.Count(r => r.Method == "PUT") == 2);
+                Assert.Null(phone.Google.Uploads[1].Bytes);
 
-                UploadPaused(phone, 3);
+                // After a logout the same page uploads again; the cancelled upload does not fail it.
+                Device.Open(phone.Page.ApplicationBar);
+                Device.Click(phone.Page.ApplicationBar.MenuItems[1]);
+                Device.Click(Button(phone, 0));
+                phone.Until(() => Done(phone) && phone.Google.Uploads.Count == 3 && phone.Google.Uploads[2].Bytes != null);
+                Assert.DoesNotContain(Device.MessageBoxesShown, m => m[0] == AppResources.NLYouTubeUploadUploadFailedDialogTitleText);
+                Assert.Null(phone.Google.Uploads[1].Bytes);
+
+                UploadPaused(phone, 4);
                 Assert.Equal(AppResources.NLYouTubeUploadPausedText, phone.Find<TextBlock>("UploadingStatus").Text);
                 Assert.Equal(0, phone.Find<ProgressBar>("UploadingProgressBar").Value);
-                Assert.Null(phone.Google.Uploads[2].Bytes);
+                Assert.Null(phone.Google.Uploads[3].Bytes);
 
                 Device.Click(phone.Find<MenuItem>("ContextMenuItemPause"));
-                phone.Until(() => Done(phone) && phone.Google.Uploads[2].Bytes != null);
-                Assert.Equal(File.ReadAllBytes(file), phone.Google.Uploads[2].Bytes);
-                // The resume opened the gate for the cancelled upload too: its file must not arrive.
-                phone.Until(() => phone.Google.Requests.Count(r => r.Method == "PUT") == 3);
-                Assert.Null(phone.Google.Uploads[1].Bytes);
+                phone.Until(() => Done(phone) && phone.Google.Uploads[3].Bytes != null);
+                Assert.Equal(File.ReadAllBytes(file), phone.Google.Uploads[3].Bytes);
             }
         }
 

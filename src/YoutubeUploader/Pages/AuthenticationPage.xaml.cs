@@ -149,7 +149,7 @@ namespace YouTubeUploader
                 if (tag == "oauth2accesstoken")
                 {
                     NavigationService.Navigate(
-                         new Uri("/Pages/TrimmedVideoPreview.xaml?filePath=" + passedFilePath + "&tag=" + tag,
+                         new Uri("/Pages/TrimmedVideoPreview.xaml?filePath=" + Uri.EscapeDataString(passedFilePath) + "&tag=" + tag,
                              UriKind.Relative));
                 }                    
                 else

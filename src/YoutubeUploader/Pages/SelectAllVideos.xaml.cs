@@ -64,7 +64,7 @@ namespace YoutubeUploader
             if (videoItemControl != null && (!string.IsNullOrEmpty(videoItemControl.VideoSource) && Utils.Utils.FileExisting(videoItemControl.VideoSource)) &&
                                                 Utils.Utils.GetVideoDuration(videoItemControl.VideoSource) != string.Empty)
             {
-                string navigateSelectedVideoFrom = "/Pages/TrimmedVideoPreview.xaml?filePath=" + videoItemControl.VideoSource;
+                string navigateSelectedVideoFrom = "/Pages/TrimmedVideoPreview.xaml?filePath=" + Uri.EscapeDataString(videoItemControl.VideoSource);
                 NavigationService.Navigate(new Uri(navigateSelectedVideoFrom, UriKind.Relative));
             }
 

@@ -268,8 +268,9 @@ namespace YoutubeUploader
                 }
 
                 imageElement.Tag = _sortedVideos.ElementAt(index).Path;
-                // Adds another handler each time the grid is rebuilt, so after N rebuilds one tap
-                // navigates N times.
+                // The grid is rebuilt on each change, so the handler is removed before it is added
+                // and one tap navigates once.
+                imageElement.Tap -= Thumbnail_Tap;
                 imageElement.Tap += Thumbnail_Tap;
             }
         }
@@ -341,9 +342,8 @@ namespace YoutubeUploader
                 ReadRecentVideos();
             }
 
-            // A rebuild with nothing left sets _sortedVideos to null, so this check would throw
-            // when the last video was removed.
-            if (_sortedVideos.Count() > 0)
+            // A rebuild with nothing left sets _sortedVideos to null.
+            if (_sortedVideos != null && _sortedVideos.Count() > 0)
             {
                 Image _imageElement = (Image)FindName("Image1");
                 if (_imageElement != null)
@@ -382,9 +382,9 @@ namespace YoutubeUploader
 
             if (!string.IsNullOrEmpty(fullFilePath) && Utils.Utils.FileExisting(fullFilePath))
             {
-                // The path is appended unencoded, so characters such as '&' or '#' in a file path
-                // end up in the query string as they are.
-                NavigationService.Navigate(new Uri("/Pages/TrimmedVideoPreview.xaml?filePath=" + fullFilePath, UriKind.Relative));
+                // The path is escaped, so characters such as '&' or '#' in a file path reach the
+                // next page as they are.
+                NavigationService.Navigate(new Uri("/Pages/TrimmedVideoPreview.xaml?filePath=" + Uri.EscapeDataString(fullFilePath), UriKind.Relative));
             }
         }
 

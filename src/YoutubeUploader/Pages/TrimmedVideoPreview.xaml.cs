@@ -723,7 +723,7 @@ namespace YoutubeUploader
             }
             else
             {
-                NavigationService.Navigate(new Uri("/Pages/AuthenticationPage.xaml?filePath=" + passedFilePath, UriKind.Relative));
+                NavigationService.Navigate(new Uri("/Pages/AuthenticationPage.xaml?filePath=" + Uri.EscapeDataString(passedFilePath), UriKind.Relative));
             }
         }
 
@@ -874,6 +874,12 @@ namespace YoutubeUploader
             {
                 _uploadVideoPost.Cancel();
             }
+
+            // The cancelled post is let go with its handlers and no longer waits at the gate, so a
+            // later upload starts on a new post that the cancelled one cannot fail.
+            this.UninitializeNetworkHandlers();
+            this.UinitializeUploadVideoPost();
+            App.UploadingLocker.Set();
 
             // NOTE: We should not remove the preview page because automatically acquiring an( OAuth 2.0 )authentication token by navigating back.
             if (base.NavigationService.BackStack.Count() > 1)
