@@ -234,11 +234,12 @@ namespace YoutubeUploader
             bool Debug = System.Diagnostics.Debugger.IsAttached;
             bool checkLayvideoAll = checkboxLayvideoAll.IsChecked.GetValueOrDefault();
             Button btn = sender as Button;
+            System.Collections.IEnumerable itemsSource = dataGridView.ItemsSource;
 
             Thread thc0 = new Thread(() =>
             {
                 //Lấy danh sách profile đã chọn
-                if (dataGridView.ItemsSource == null)
+                if (itemsSource == null)
                 {
                     MessageBox.Show("Hãy chọn profile cần chạy");
                 }
@@ -253,7 +254,7 @@ namespace YoutubeUploader
                         btn.IsEnabled = false;
                     });
                     //Lấy danh sách profile đã chọn
-                    List<Profile> profiles = dataGridView.ItemsSource.Cast<Profile>().Where(c => c.IsChecked).ToList();
+                    List<Profile> profiles = itemsSource.Cast<Profile>().Where(c => c.IsChecked).ToList();
                     //Số video upload
                     int sovideoupload = int.Parse(mainViewModel.numSoVideoUpload);
                     //Số thread làm việc
@@ -328,7 +329,7 @@ namespace YoutubeUploader
                                         sql.updateCellById("Profile", "linkbio", profileId, link);
                                         sql.updateCellById("Profile", "Status", profileId, status);
                                         semaphore.Release();
-                                        thread_done++;
+                                        Interlocked.Increment(ref thread_done);
                                         return;
                                     }
                                     using (var httpRequest = new CLI.HttpRequestNew())
@@ -344,7 +345,7 @@ namespace YoutubeUploader
                                                 dataGridView.Items.Refresh();
                                             }));
                                             semaphore.Release();
-                                            thread_done++;
+                                            Interlocked.Increment(ref thread_done);
                                             return;
                                         }
                                     }
@@ -365,19 +366,19 @@ namespace YoutubeUploader
                                                 dataGridView.Items.Refresh();
                                             }));
                                             semaphore.Release();
-                                            thread_done++;
+                                            Interlocked.Increment(ref thread_done);
                                             return;
                                         }
                                         //lấy title, desc, tag
                                         listTitle = FileHelpers.ReadLines(mainViewModel.pathFolder + "\\" + dir + "\\Title.txt");
-                                        listdesc = FileHelpers.FileRead(mainViewModel.pathFolder + "\\" + dir + "\\Description.txt").Split('|').ToList();
-                                        listcmt = FileHelpers.FileRead(mainViewModel.pathFolder + "\\" + dir + "\\Comunity.txt").Split('|').ToList();
+                                        listdesc = FileHelpers.FileRead(mainViewModel.pathFolder + "\\" + dir + "\\Description.txt").Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                                        listcmt = FileHelpers.FileRead(mainViewModel.pathFolder + "\\" + dir + "\\Comunity.txt").Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries).ToList();
                                         listTag = FileHelpers.ReadLines(mainViewModel.pathFolder + "\\" + dir + "\\Tag.txt");
                                         if (listTitle.Count != 0 && listdesc.Count != 0 && listTag.Count != 0 && listcmt.Count != 0)
                                         {
                                             break;
                                         }
-                                        if (checkLayvideoAll && dir != "ALL")
+                                        if (checkLayvideoAll && dir != profile.Folder + "\\" + "ALL")
                                         {
                                             dir = profile.Folder + "\\" + "ALL";
                                             continue;
@@ -389,7 +390,7 @@ namespace YoutubeUploader
                                             dataGridView.Items.Refresh();
                                         }));
                                         semaphore.Release();
-                                        thread_done++;
+                                        Interlocked.Increment(ref thread_done);
                                         return;
                                     }
                                     CLI.ChromeDriver chrome = new CLI.ChromeDriver();
@@ -424,7 +425,7 @@ namespace YoutubeUploader
                                             sql.updateCellById("Profile", "Status", profileId, profile.Status );
                                             chrome.Dispose();
                                             semaphore.Release();
-                                            thread_done++;
+                                            Interlocked.Increment(ref thread_done);
                                             return;
                                         }
                                         string newvideo = PathHeplers.getFileName(filevideo);
@@ -503,7 +504,7 @@ namespace YoutubeUploader
                                                 sql.updateCellById("Profile", "Status", profileId, profile.Status);
                                                 chrome.Close();
                                                 semaphore.Release();
-                                                thread_done++;
+                                                Interlocked.Increment(ref thread_done);
                                                 return;
                                             }
                                             string newpath = mainViewModel.pathFolder + "\\" + dir + "\\image\\uploaded\\" + PathHeplers.getFileName(fileimage);
@@ -543,10 +544,12 @@ namespace YoutubeUploader
                                         dataGridView.Items.Refresh();
                                     }));
                                     semaphore.Release();
-                                    thread_done++;
+                                    Interlocked.Increment(ref thread_done);
                                 }
                                 catch (Exception ex)
                                 {
+                                    semaphore.Release();
+                                    Interlocked.Increment(ref thread_done);
                                     MessageBox.Show(ex.ToString(), "Pool");
                                 }
                             }), profiles[i]);
@@ -555,6 +558,7 @@ namespace YoutubeUploader
                         {
                             Thread.Sleep(1000);
                         }
+                        semaphore.Dispose();
                         Dispatcher.Invoke(new Action(() =>
                         {
                             btn.IsEnabled = true;
@@ -622,6 +626,10 @@ namespace YoutubeUploader
         private void CheckBox_Click(object sender, RoutedEventArgs e)
         {
             var chx = sender as CheckBox;
+            if (dataGridView.ItemsSource == null)
+            {
+                return;
+            }
             foreach (Profile pro in dataGridView.ItemsSource)
             {
                 pro.IsChecked = chx.IsChecked.GetValueOrDefault();
