@@ -40,15 +40,15 @@ namespace NTube
         /// </summary>
         public FeedLink(XElement entry)
         {
-            XAttribute logLink = entry.Attribute("rel");
-            if (logLink != null)
-                rel = logLink.Value;
-            logLink = entry.Attribute("href");
-            if (logLink != null)
-                href = logLink.Value;
-            logLink = entry.Attribute("countHint");
-            if (logLink != null)
-                countHint = logLink.Value;
+            XAttribute node = entry.Attribute("rel");
+            if (node != null)
+                rel = node.Value;
+            node = entry.Attribute("href");
+            if (node != null)
+                href = node.Value;
+            node = entry.Attribute("countHint");
+            if (node != null)
+                countHint = node.Value;
         }
     }
 

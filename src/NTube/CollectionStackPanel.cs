@@ -152,7 +152,7 @@ namespace NTube {
     }
     public override bool AddItem(object item) {
       // Capped at 100 entries; further items are refused.
-      if(this.ListBoxItems.Items.Count < 100) {
+      if(this.ListBoxItems.Items.Count < Constants.MaxItemsPerListBox) {
         this.ListBoxItems.Items.Add(StackPanelFactory.Create(item));
         return true;
       }
@@ -201,7 +201,7 @@ namespace NTube {
       }
     }
     public override bool AddItem(object item) {
-      if(this.ListBoxItems.Items.Count < 100) {
+      if(this.ListBoxItems.Items.Count < Constants.MaxItemsPerListBox) {
         this.ListBoxItems.Items.Add(StackPanelFactory.Create(item));
         return true;
       }
@@ -221,7 +221,7 @@ namespace NTube {
       this.TextBlockStatus.Visibility = Visibility.Collapsed;
       // "More" shows only when the last batch held exactly 15 items and the cap of 100 is not yet
       // reached; a batch of 14 or 16 hides it. Add appends, so each call is one further page.
-      if(this.ListBoxItems.Items.Count < 100 && collection.Count() == 15 && IsMoreEnabled) {
+      if(this.ListBoxItems.Items.Count < Constants.MaxItemsPerListBox && collection.Count() == Constants.MaxResultsPerQuery && IsMoreEnabled) {
         this.TextBlockMore.Visibility = Visibility.Visible;
       } else {
         this.TextBlockMore.Visibility = Visibility.Collapsed;
@@ -252,7 +252,7 @@ namespace NTube {
     }
     public override bool AddItem(object item) {
       // The preview keeps at most 3 entries.
-      if(this.ListBoxItems.Items.Count < 3) {
+      if(this.ListBoxItems.Items.Count < Constants.MaxItemsMinimalView) {
         this.ListBoxItems.Items.Add(StackPanelFactory.Create(item));
         return true;
       }

@@ -36,7 +36,7 @@ namespace NTube
       Grid.SetColumn(textblockAuthor, 0);
       // With no author the author text stays empty.
       if(comment.authors.Count() > 0) {
-        textblockAuthor.Text = comment.authors[0].name.ToString();
+        textblockAuthor.Text = comment.authors[0].name;
       }
       textblockAuthor.Style = (Style)Application.Current.Resources["PhoneTextAccentStyle"];
       textblockAuthor.TextWrapping = TextWrapping.NoWrap;

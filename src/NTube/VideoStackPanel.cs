@@ -55,7 +55,7 @@ namespace NTube
                 {
                     if (thumb.height == "90")
                     {
-                        _thumbnail.Source = new BitmapImage(new Uri(thumb.url.ToString(), UriKind.Absolute));
+                        _thumbnail.Source = new BitmapImage(new Uri(thumb.url, UriKind.Absolute));
                         break;
                     }
                 }
@@ -92,18 +92,18 @@ namespace NTube
             Double seconds = 0;
             Double.TryParse(video.media.ytDuration.seconds, out seconds);
             TimeSpan videoDuration = TimeSpan.FromSeconds(seconds);
-            string moultipleOf60 = string.Empty;
+            string formattedDuration = string.Empty;
 
             if (videoDuration.Hours == 0)
             {
-                moultipleOf60 = string.Format("{0:D1}:{1:D2}", videoDuration.Minutes, videoDuration.Seconds);
+                formattedDuration = string.Format("{0:D1}:{1:D2}", videoDuration.Minutes, videoDuration.Seconds);
             }
             else
             {
-                moultipleOf60 = string.Format("{0:D1}:{1:D2}:{2:D2}", videoDuration.Hours, videoDuration.Minutes, videoDuration.Seconds);
+                formattedDuration = string.Format("{0:D1}:{1:D2}:{2:D2}", videoDuration.Hours, videoDuration.Minutes, videoDuration.Seconds);
             }
 
-            durationText.Text = moultipleOf60;
+            durationText.Text = formattedDuration;
             durationText.Style = (Style)Application.Current.Resources["PhoneTextMediumStyle"];
             durationPanel.Children.Add(durationText);
 

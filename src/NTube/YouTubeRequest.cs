@@ -352,7 +352,7 @@ namespace NTube
                                 // 10,000,000-byte file with 1 MB blocks, the first block gives
                                 // about 0.105, which passes the 0.05 threshold and raises it to
                                 // 0.10.
-                                var bytesSentPercent = (float)bytesSent / (float)fileSizeInt;
+                                var bytesSentPercent = (float)bytesSent / fileSizeInt;
                                 // A report fires each time another 5% step is crossed, up to the
                                 // 0.95 threshold. Otherwise a report still fires after every full
                                 // block, so each full block always gives at least one update.
