@@ -25,7 +25,7 @@ namespace YouTubeUploader.InterfaceImplementation
                 {
                     _instance = new YoutubeUploaderImpl();
                 }
-                return YoutubeUploaderImpl._instance;
+                return _instance;
             }
         }
 

@@ -60,11 +60,11 @@ namespace YoutubeUploader
             {
                 if (ApplicationBar.MenuItems.Count >= 2)
                 {
-                    ApplicationBarMenuItem ConfigureMenu = (ApplicationBarMenuItem)ApplicationBar.MenuItems[0];
-                    ApplicationBarMenuItem UploadMenu = (ApplicationBarMenuItem)ApplicationBar.MenuItems[1];
+                    ApplicationBarMenuItem aboutMenuItem = (ApplicationBarMenuItem)ApplicationBar.MenuItems[0];
+                    ApplicationBarMenuItem feedbackMenuItem = (ApplicationBarMenuItem)ApplicationBar.MenuItems[1];
 
-                    ConfigureMenu.Text = YoutubeUploader.Resources.AppResources.NLYouTubeUploadAboutMenuItemText;
-                    UploadMenu.Text = YoutubeUploader.Resources.AppResources.NLYouTubeUploadFeedbackMenuItemText;
+                    aboutMenuItem.Text = YoutubeUploader.Resources.AppResources.NLYouTubeUploadAboutMenuItemText;
+                    feedbackMenuItem.Text = YoutubeUploader.Resources.AppResources.NLYouTubeUploadFeedbackMenuItemText;
                 }
             }
         }
@@ -216,7 +216,7 @@ namespace YoutubeUploader
         {
             // Lazy ordering: every Count() and ElementAt() below re-sorts _videos, and reflects
             // any later change to _videos such as a removal.
-            _sortedVideos = _videos.OrderByDescending(StorageFile => StorageFile.DateCreated);
+            _sortedVideos = _videos.OrderByDescending(file => file.DateCreated);
 
             int _itemStartIndex = 0;
             int _itemsToLoad = ((_sortedVideos.Count() > _maxAmountOfRecentVideos) ? _maxAmountOfRecentVideos : _sortedVideos.Count());

@@ -196,7 +196,7 @@ namespace YoutubeUploader
             {
                 userTriggeredUploading = false;
                 this.uploadingPausedFromCM = false;
-                this.UinitializeUploadVideoPost();
+                this.UninitializeUploadVideoPost();
                 this.UninitializeNetworkHandlers();
                 App.Current.VideoTitle = "";
                 App.Current.VideoPrivacy = "private";
@@ -253,14 +253,14 @@ namespace YoutubeUploader
             try
             {
                 int totalDurationInMS = int.Parse(this.videoFileDuration);
-                statusValueDouble = (double)double.Parse(statusValueString);
+                statusValueDouble = double.Parse(statusValueString);
                 // Worked example: a 600000 ms video at progress 0.25 leaves (int)(600000 * 0.75) =
                 // 450000 ms. The duration stands in for the remaining upload size, and the
                 // cellular limit checks are made against it.
-                Int32 remainingDurationInMS = (Int32)((double)totalDurationInMS * (1 - statusValueDouble));
+                Int32 remainingDurationInMS = (Int32)(totalDurationInMS * (1 - statusValueDouble));
 
                 // Sanity check: at most 15 minutes.
-                if (remainingDurationInMS >= 0 && remainingDurationInMS <= 900000)
+                if (remainingDurationInMS >= 0 && remainingDurationInMS <= Utils.Utils.WLAN_MAX_UPLOAD_VIDEO_DURATION_IN_MS)
                 {
                     remainingUploadDurationInMS = remainingDurationInMS;
                 }
@@ -301,7 +301,7 @@ namespace YoutubeUploader
                                 // Tick from firing again.
                                 delayTimer = null;
                                 this.UninitializeNetworkHandlers();
-                                this.UinitializeUploadVideoPost();
+                                this.UninitializeUploadVideoPost();
                                 this.UpdateUIAsDefaultView();
                                 PhoneApplicationService.Current.UserIdleDetectionMode = IdleDetectionMode.Enabled;
                             });
@@ -344,7 +344,7 @@ namespace YoutubeUploader
             YoutubeUploaderImpl.Instance.UnsetNetworkEventHandler(UploaderEventHandlerType.ROAMINGSTOPPED, this.RoamingStopped);
         }
 
-        void UinitializeUploadVideoPost()
+        void UninitializeUploadVideoPost()
         {
             if (_uploadVideoPost != null)
             {
@@ -878,7 +878,7 @@ namespace YoutubeUploader
             // The cancelled post is let go with its handlers and no longer waits at the gate, so a
             // later upload starts on a new post that the cancelled one cannot fail.
             this.UninitializeNetworkHandlers();
-            this.UinitializeUploadVideoPost();
+            this.UninitializeUploadVideoPost();
             App.UploadingLocker.Set();
 
             // NOTE: We should not remove the preview page because automatically acquiring an( OAuth 2.0 )authentication token by navigating back.

@@ -25,13 +25,11 @@ namespace YoutubeUploader.Services
             picturesLibrary.AddRange(await Utils.Utils.ReadSavedPicturesAsync());
             picturesLibrary.AddRange(await Utils.Utils.ReadPicturesLibraryAsync());
             
-            int that = 0;
             foreach(var pic in picturesLibrary)
             {
                 // TimeStamp takes the file's creation date as local DateTime, dropping the offset.
                 Video video = new Video { VideoSource = pic.Path, TimeStamp = pic.DateCreated.DateTime };
                 VideosList.Add(video);
-                that++;
             }
 
             return VideosList;

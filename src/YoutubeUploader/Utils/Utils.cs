@@ -114,7 +114,7 @@ namespace YoutubeUploader.Utils
 
             // The bitmap must be built and assigned on the UI thread. The stream is closed there
             // after SetSource, so the caller must not reuse it once it has been passed in.
-            var imageBeginInvokeResult = Deployment.Current.Dispatcher.BeginInvoke(delegate
+            Deployment.Current.Dispatcher.BeginInvoke(delegate
             {
                 var bitmap = new BitmapImage();
                 bitmap.SetSource(largeThumbnail);
@@ -661,7 +661,7 @@ namespace YoutubeUploader.Utils
 
         public static bool FileSizeBiggerThanDisableWriteStreamWatermark(string fileSizeInString)
         {
-            bool righst = false;
+            bool result = false;
 
             if (!string.IsNullOrEmpty(fileSizeInString))
             {
@@ -671,11 +671,11 @@ namespace YoutubeUploader.Utils
                 long.TryParse(fileSizeInString, out filesize);
                 if (filesize > DISABLE_NETWORKSTREAM_WRITE_CACHE_WATERMARK)
                 {
-                    righst = true;
+                    result = true;
                 }
             }
 
-            return righst;
+            return result;
         }
 
         /// <summary>
@@ -692,13 +692,13 @@ namespace YoutubeUploader.Utils
                     SelectAndInvokeMessageBox(Utils.MessageboxType.INFO_VIDEO_TOO_LARGE);
 
                     //! For load analysis and debug purposes. 
-                    Utils.NACLogUserActivityData(App.Current.AsyncAnalytic, "HandleErrorCode", "UploadingMaxLimitNotMet", "Duration", @videoDuration);                    
+                    Utils.NACLogUserActivityData(App.Current.AsyncAnalytic, "HandleErrorCode", "UploadingMaxLimitNotMet", "Duration", videoDuration);                    
                     break;
                 case UploadLimitCheckType.CELLULAR_LIMIT_NOT_MET:
                     result = SelectAndInvokeMessageBox(Utils.MessageboxType.CONFIRM_TO_UPLOAD_OVER_WLAN);
 
                     //! For load analysis and debug purposes. 
-                    Utils.NACLogUserActivityData(App.Current.AsyncAnalytic, "HandleErrorCode", "UploadingGPRSLimitNotMet", "Duration", @videoDuration);
+                    Utils.NACLogUserActivityData(App.Current.AsyncAnalytic, "HandleErrorCode", "UploadingGPRSLimitNotMet", "Duration", videoDuration);
                     break;
                 default:
                     result = SelectAndInvokeMessageBox(Utils.MessageboxType.INFO_UPLOAD_FAILED);
