@@ -171,10 +171,10 @@ namespace YoutubeUploader
 
         private void RefreshTextbox(TextBox txt)
         {
-            BindingExpression abc = txt.GetBindingExpression(TextBox.TextProperty);
-            if (abc != null)
+            BindingExpression binding = txt.GetBindingExpression(TextBox.TextProperty);
+            if (binding != null)
             {
-                abc.UpdateTarget();
+                binding.UpdateTarget();
             }
         }
 
@@ -236,7 +236,7 @@ namespace YoutubeUploader
             Button btn = sender as Button;
             System.Collections.IEnumerable itemsSource = dataGridView.ItemsSource;
 
-            Thread thc0 = new Thread(() =>
+            Thread thread = new Thread(() =>
             {
                 //Lấy danh sách profile đã chọn
                 if (itemsSource == null)
@@ -354,11 +354,11 @@ namespace YoutubeUploader
                                     List<string> listdesc = null;
                                     List<string> listcmt = null;
                                     List<string> listTag = null;
-                                    int couter = 0;
+                                    int attempts = 0;
                                     while (true)
                                     {
-                                        couter++;
-                                        if (couter > 3)
+                                        attempts++;
+                                        if (attempts > 3)
                                         {
                                             profile.Status = "Lấy thông tin lỗi";
                                             Dispatcher.Invoke(new Action(() =>
@@ -566,13 +566,13 @@ namespace YoutubeUploader
                     }
                 }
             });
-            thc0.Start();
+            thread.Start();
 
         }
 
         private void btnUpload_Clicked(object sender, RoutedEventArgs e)
         {
-            Thread thc0 = new Thread(() =>
+            Thread thread = new Thread(() =>
             {
                 string upload = "";
                 string tenthumuc = "";
@@ -614,7 +614,7 @@ namespace YoutubeUploader
                     MessageBox.Show("Đã import xong " + dataArray.Count.ToString() + " profile");
                 }
             });
-            thc0.Start();
+            thread.Start();
             
         }
 
@@ -792,8 +792,6 @@ namespace YoutubeUploader
         private void btnDelete_Clicked(object sender, RoutedEventArgs e)
         {
             popup.IsOpen = false;
-            bool Debug = System.Diagnostics.Debugger.IsAttached;
-            Button btn = sender as Button;
             if (dataGridView.ItemsSource == null)
             {
                 MessageBox.Show("Hãy chọn item cần xóa");
@@ -840,8 +838,6 @@ namespace YoutubeUploader
         private void btnXuatTaiKhoan_Clicked(object sender, RoutedEventArgs e)
         {
             popup.IsOpen = false;
-            bool Debug = System.Diagnostics.Debugger.IsAttached;
-            Button btn = sender as Button;
             if (dataGridView.ItemsSource == null)
             {
                 MessageBox.Show("Hãy chọn item cần xuất");
@@ -883,7 +879,6 @@ namespace YoutubeUploader
 
         private void btnXoaItem_Clicked(object sender, RoutedEventArgs e)
         {
-            bool Debug = System.Diagnostics.Debugger.IsAttached;
             Button btn = sender as Button;
             if (dataGridView.ItemsSource == null)
             {
